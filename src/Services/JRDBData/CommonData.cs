@@ -44,7 +44,7 @@ namespace JRDBer4TF.Services.JRDBData
 
         /// <summary>
         /// Builds the year-prefixed key from the 8-character race key and the file name, e.g. key
-        /// "0525a111" with file "CYB250101" gives "2025" + "05" + "0" + "2" + "10" + "11" =
+        /// "05252a11" with file "CYB250101" gives "2025" + "05" + "0" + "2" + "10" + "11" =
         /// "2025050210" + "11".
         /// </summary>
         internal static string ChangeRaceKey(string filename, string jrdbracekey)
@@ -54,9 +54,9 @@ namespace JRDBer4TF.Services.JRDBData
             string nichiji = jrdbracekey.Substring(4, 1);
             string nichiji16 = jrdbracekey.Substring(5, 1);
             string RR = jrdbracekey.Substring(6, 2);
-            // The two year digits come from the file name after its first three characters; kaiji
-            // "99" switches the century prefix to "19".
-            string yyyy = (kaiji == "99" ? "19" : "20") + Path.GetFileNameWithoutExtension(filename)[3..];
+            // The two year digits are the two characters of the file name after its three-letter
+            // prefix; kaiji "99" switches the century prefix to "19".
+            string yyyy = (kaiji == "99" ? "19" : "20") + Path.GetFileNameWithoutExtension(filename)[3..5];
             // The day character is hexadecimal, so "a" becomes "10"; a character that is not a hex
             // digit throws a FormatException.
             return yyyy + jo + "0" + nichiji + Convert.ToInt32(nichiji16, 16).ToString("D2") + RR;

@@ -1,4 +1,5 @@
 using Csv;
+using System.IO;
 
 namespace JRDBer4TF.Services.JRDBData;
 
@@ -88,6 +89,6 @@ public class RcData : CommonData
         var enc = provider.GetEncoding("shift_jis") ?? System.Text.Encoding.GetEncoding("UTF-8");
         // The text is appended, so existing content in the target file is kept and this block,
         // header included, is added after it.
-        File.AppendAllTextAsync(filename ,csv, enc);
+        File.AppendAllText(filename ,csv, enc);
     }
 }
