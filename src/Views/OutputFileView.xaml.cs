@@ -1,3 +1,5 @@
+using JRDBer4TF.ViewModels;
+using System.Windows;
 using System.Windows.Controls;
 
 namespace JRDBer4TF.Views
@@ -7,10 +9,19 @@ namespace JRDBer4TF.Views
     /// </summary>
     public partial class OutputFileView : UserControl
     {
+        private readonly OutputFileViewModel _viewModel = new();
+
         public OutputFileView()
         {
             // Builds both checkboxes; their fields are null until this runs.
             InitializeComponent();
+            DataContext = _viewModel;
+        }
+
+        private void CheckBox_Click(object sender, RoutedEventArgs e)
+        {
+            // チェックが変わるたびに出力フラグを保存する
+            _viewModel.Save();
         }
     }
 }

@@ -6,7 +6,7 @@ namespace JRDBer4TF.Services.Settings
 {
     public class UserSettingsCrud
     {
-        private const string AppName = "JRDBer4TF";
+        internal const string AppName = "JRDBer4TF";
         private const string FileName = "settings.json";
 
         public static void SaveSettings(UserSettings settings)
