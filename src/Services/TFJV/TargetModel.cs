@@ -293,6 +293,9 @@ namespace JRDBer4TF.Services.TFJV
         /// <param name="myDataPath">MY_DATAフォルダ</param>
         /// <param name="kind">ファイルの種類（KY,CY,SE,SK,TY）</param>
         /// <param name="records">1頭ずつのデータ</param>
+        /// <param name="holdingKey">開催キー</param>
+        /// <param name="raceKey">TFJV用レースキー</param>
+        /// <param name="horseNumber">馬番</param>
         /// <param name="items">出力できる項目</param>
         /// <param name="settings">ユーザー設定情報</param>
         /// <param name="sjis">Shift-JIS</param>
