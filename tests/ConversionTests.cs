@@ -41,7 +41,9 @@ public class ConversionTests
         TestSetup.Zip(Path.Combine(_workPath, "OZ250105.zip"), ("OZ250105.txt",
         [
             TestSetup.Record(960, (1, Race1), (9, "03"), (11, "  2.5"), (16, " 10.1"), (21, "  5.0"),
-                (101, "  1.2"), (106, "  3.0"), (111, "  1.8"), (191, " 12.3"), (196, "  8.8"), (276, " 30.0"))
+                (101, "  1.2"), (106, "  3.0"), (111, "  1.8"), (191, " 12.3"), (196, "  8.8"), (276, " 30.0")),
+            // 行末の空白がない短いレコード: 行の外の項目は空欄
+            TestSetup.Record(20, (1, Race2), (9, "02"), (11, "  4.0"), (16, "  6.5"))
         ]));
         TestSetup.Zip(Path.Combine(_workPath, "RCA250105.zip"), ("RCA250105.txt", [TestSetup.Sjis.GetBytes($"{Race1},先行有利")]));
         var settings = new UserSettings
@@ -85,6 +87,7 @@ public class ConversionTests
         var odds = File.ReadAllLines(_tfjvPath + @"\HY_DATA\OD250105.csv", TestSetup.Sjis);
         Assert.Equal(string.Join(",", ["06251a0103", "3", "5", "00:00", "3", "0", "", "5.0", "1.8", "1.8", "8.8", "30.0",
             .. Enumerable.Repeat("0.0", 16 + 8), "00:00"]), odds[3]);
+        Assert.Equal(string.Join(",", ["06251a0202", "2", "5", "00:00", "2", "0", "", "6.5", "", "", .. Enumerable.Repeat("0.0", 18 + 8), "00:00"]), odds[5]);
         // 選ばれていないものは出力せず、変換したファイルは作業フォルダに残さない
         Assert.Equal(["KY2025060110.csv", "RCA250105.csv", "UmaMark2", "UmaMark3", "UmaMark4", "UmaMark5", "UmaMark6", "UmaMark7", "UmaMark8"],
             Directory.GetFileSystemEntries(myData).Select(Path.GetFileName).Order());

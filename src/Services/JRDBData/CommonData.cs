@@ -71,8 +71,8 @@ namespace JRDBer4TF.Services.JRDBData
         /// </summary>
         public static string Substring(this string baseString, int startByte, int length, StringType type)
         {
-            // Any failure, such as a range outside the string, returns the whole input unchanged
-            // rather than throwing.
+            // Any failure, such as a range outside the string (a line shorter than the field),
+            // returns an empty field rather than throwing.
             try
             {
                 switch (type)
@@ -101,7 +101,7 @@ namespace JRDBer4TF.Services.JRDBData
             }
             catch (Exception)
             {
-                return baseString;
+                return string.Empty;
             }
         }
     }
