@@ -121,7 +121,10 @@ public class ConversionTests
         var rc = new RcData();
 
         rc.WriteJrdbRcFileForTfjv(csvFile, rc.GetJrdbrcRecords(rcFile));
+        Assert.Equal(2001, File.ReadAllLines(csvFile, TestSetup.Sjis).Length);
 
+        // 同じRCファイルをもう一度変換しても、ヘッダーと行は重ならない
+        rc.WriteJrdbRcFileForTfjv(csvFile, rc.GetJrdbrcRecords(rcFile));
         Assert.Equal(2001, File.ReadAllLines(csvFile, TestSetup.Sjis).Length);
     }
 

@@ -87,8 +87,8 @@ public class RcData : CommonData
         // The encoding choice mirrors the reader: Shift-JIS, with UTF-8 used only if the provider
         // returns null.
         var enc = provider.GetEncoding("shift_jis") ?? System.Text.Encoding.GetEncoding("UTF-8");
-        // The text is appended, so existing content in the target file is kept and this block,
-        // header included, is added after it.
-        File.AppendAllText(filename ,csv, enc);
+        // The file is written anew, so converting the same RC file again does not add a second
+        // header and block.
+        File.WriteAllText(filename ,csv, enc);
     }
 }
