@@ -16,8 +16,8 @@ namespace JRDBer4TF.Helpers
 
         public object? ConvertBack(object value, Type targetType, object? parameter, CultureInfo culture)
         {
-            // An unchecked button returns null so only the checked one writes its value back.
-            return (bool)(value) ? parameter : null;
+            // An unchecked button returns DoNothing so only the checked one writes its value back.
+            return (bool)(value) ? parameter : Binding.DoNothing;
         }
     }
 }
