@@ -44,14 +44,14 @@ public class CyData : CommonData
     private const int PositionTrainingComment = 38;
     private const int PositionTrainingCommentDate = 78;
     private const int PositionTrainingEvaluation = 86;
-    private const int PositionLastWeekTrainingTimeIndex = 87;
-    private const int PositionLastWeekTrainingCourse = 90;
+    private const int PositionLastWeekPieceOfWorkIndex = 87;
+    private const int PositionLastWeekPieceOfWorkCourse = 90;
 
     private const int LengthJrdbRaceKey = 8;
     private const int LengthHorseNumber = 2;
     private const int LengthCourseCode = 2;
     private const int LengthHoldingYear = 2;
-    private const int LengthHoldingKaiji = 1;
+    private const int LengthHoldingTimes = 1;
     private const int LengthHoldingDays = 1;
     private const int LengthRaceNumber = 2;
     private const int LengthTrainingType = 2;
@@ -138,7 +138,7 @@ public class CyData : CommonData
         // 日付情報
         CourseName = Code.GetCourseShortName(JVstring(record, PositionCourseCode, LengthCourseCode));
         HoldingYear = JVstring(record, PositionHoldingYear, LengthHoldingYear);
-        HoldingTimes = JVstring(record, PositionHoldingTimes, LengthHoldingKaiji);
+        HoldingTimes = JVstring(record, PositionHoldingTimes, LengthHoldingTimes);
         HoldingDaysHex = JVstring(record, PositionHoldingDays, LengthHoldingDays);
         // Throws a FormatException if the day byte is not a hex digit.
         HoldingDays = Convert.ToInt32(HoldingDaysHex, 16).ToString("00");
@@ -162,9 +162,8 @@ public class CyData : CommonData
             JVstring(record, PositionTrainingCourseTypeTurf, LengthTrainingCourseTypeTurf);
         TrainingCourseTypePool =
             JVstring(record, PositionTrainingCourseTypePool, LengthTrainingCourseTypePool);
-        // The Jump field takes the Pool length constant; both are 2, so the slice is the same.
         TrainingCourseTypeJump =
-            JVstring(record, PositionTrainingCourseTypeJump, LengthTrainingCourseTypePool);
+            JVstring(record, PositionTrainingCourseTypeJump, LengthTrainingCourseTypeJump);
         TrainingCourseTypePolyTrack =
             JVstring(record, PositionTrainingCourseTypePolyTrack, LengthTrainingCourseTypePolyTrack);
         TrainingDistanceType = JVstring(record, PositionTrainingDistanceType, LengthTrainingDistanceType);
@@ -211,13 +210,12 @@ public class CyData : CommonData
             }
             else
             {
-                TrainingCommentDate =
-                    DateOnly.ParseExact(JVstring(record, PositionTrainingCommentDate, LengthTrainingCommentDate).Trim(), "yyyyMMdd");
+                TrainingCommentDate = DateOnly.ParseExact(buf, "yyyyMMdd");
             }
         }
         TrainingEvaluation = JVstring(record, PositionTrainingEvaluation, LengthTrainingEvaluation);
         {
-            var buf = JVstring(record, PositionLastWeekTrainingTimeIndex, LengthLastWeekPieceOfWorkIndex).Trim();
+            var buf = JVstring(record, PositionLastWeekPieceOfWorkIndex, LengthLastWeekPieceOfWorkIndex).Trim();
             if (string.IsNullOrEmpty(buf))
             {
                 LastWeekPieceOfWorkIndex = null;
@@ -228,6 +226,6 @@ public class CyData : CommonData
             }
         }
         LastWeekPieceOfWorkCourse =
-            JVstring(record, PositionLastWeekTrainingCourse, LengthLastWeekPieceOfWorkCourse);
+            JVstring(record, PositionLastWeekPieceOfWorkCourse, LengthLastWeekPieceOfWorkCourse);
     }
 }
