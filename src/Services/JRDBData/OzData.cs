@@ -127,7 +127,7 @@ public class OzData
         {
             // decimal.Parse throws on blanks or non-digits, so the year field must always be
             // filled.
-            HoldingYear = new decimal(2000) + decimal.Parse(wYear);
+            HoldingYear = 2000m + decimal.Parse(wYear);
         }
 
         // 05   開催回（場）
@@ -140,7 +140,7 @@ public class OzData
 
         // The day digit is hexadecimal so a meeting can pass nine days in one character, e.g. "a"
         // gives 10 and "c" gives 12.
-        HoldingDay = decimal.Parse(int.Parse(wDay, NumberStyles.HexNumber).ToString());
+        HoldingDay = int.Parse(wDay, NumberStyles.HexNumber);
 
         // 07-08 レース番号
 
@@ -226,7 +226,6 @@ public class OzData
         // 読み込み（Shift-JISデコードを指定して.NET内部文字列に読む）
         using (StreamReader sr = new(file, Encoding.GetEncoding(932)))
         {
-            int i = 0;
             while (!sr.EndOfStream)
             {
                 OzData wData = new()
@@ -234,22 +233,21 @@ public class OzData
                     OddsRecord = sr.ReadLine()!
                 };
                 wOddsList.Add(wData);
-                i++;
             }
         }
 
         // The output folder is the HY_DATA subfolder under the configured TFJV path.
-        JrdbOddsToTfjVcsv(wCsvPath, file, wOddsList);
+        JrdbOddsToTfjvCsv(wCsvPath, file, wOddsList);
     }
 
     /// <summary>JRDBのoddsをtfjvのcsvに変換する</summary>
     /// <param name="csvPath">csvファイルのパス</param>
     /// <param name="jrdbFile">JRDBのファイル名</param>
     /// <param name="list">暫定投票データ</param>
-    private void JrdbOddsToTfjVcsv(string csvPath, string jrdbFile, List<OzData> list)
+    private void JrdbOddsToTfjvCsv(string csvPath, string jrdbFile, List<OzData> list)
     {
         // パスの結合
-        string wFile = $"{csvPath}\\OD{Path.GetFileNameWithoutExtension(jrdbFile).ToString()[2..]}.csv";
+        string wFile = $"{csvPath}\\OD{Path.GetFileNameWithoutExtension(jrdbFile)[2..]}.csv";
 
         // 既存ファイルの削除
         if (File.Exists(wFile))
@@ -433,7 +431,7 @@ public class OzData
                 or.UmarenOdds[8],              // 馬連（９頭目との組み合わせ）
                 or.UmarenOdds[9],              // 馬連（１０頭目との組み合わせ）
                 or.UmarenOdds[10],             // 馬連（１１頭目との組み合わせ）
-                or.UmarenOdds[TanshoOddsStandardPosition],             // 馬連（１２頭目との組み合わせ）
+                or.UmarenOdds[11],             // 馬連（１２頭目との組み合わせ）
                 or.UmarenOdds[12],             // 馬連（１３頭目との組み合わせ）
                 or.UmarenOdds[13],             // 馬連（１４頭目との組み合わせ）
                 or.UmarenOdds[14],             // 馬連（１５頭目との組み合わせ）
