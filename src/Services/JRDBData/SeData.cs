@@ -275,38 +275,38 @@ public class SeData : CommonData
             JVstring(record, PositionHoldingDate, LengthHoldingDate), "yyyyMMdd");
         // For the signed 3-character indices, an all-blank field means "no value" and becomes
         // null; any other content must parse as an integer.
-        string wIdm = JVstring(record, PositionIdm, LengthIdm).Trim();
-        Idm = string.IsNullOrEmpty(wIdm) ? null : int.Parse(wIdm);
+        string wValue = JVstring(record, PositionIdm, LengthIdm).Trim();
+        Idm = string.IsNullOrEmpty(wValue) ? null : int.Parse(wValue);
         
-        wIdm = JVstring(record, PositionRawScore, LengthRawScore).Trim();
-        RawScore = string.IsNullOrEmpty(wIdm) ? null : int.Parse(wIdm);
+        wValue = JVstring(record, PositionRawScore, LengthRawScore).Trim();
+        RawScore = string.IsNullOrEmpty(wValue) ? null : int.Parse(wValue);
         
-        wIdm = JVstring(record, PositionCourseConditionDifference, LengthCourseConditionDifference).Trim();
-        CourseConditionDifference = string.IsNullOrEmpty(wIdm) ? null : int.Parse(wIdm);
+        wValue = JVstring(record, PositionCourseConditionDifference, LengthCourseConditionDifference).Trim();
+        CourseConditionDifference = string.IsNullOrEmpty(wValue) ? null : int.Parse(wValue);
         
-        wIdm = JVstring(record, PositionPace, LengthPace).Trim();
-        Pace = string.IsNullOrEmpty(wIdm) ? null : int.Parse(wIdm);
+        wValue = JVstring(record, PositionPace, LengthPace).Trim();
+        Pace = string.IsNullOrEmpty(wValue) ? null : int.Parse(wValue);
         
-        wIdm = JVstring(record, PositionStartDelay, LengthStartDelay).Trim();
-        StartDelay = string.IsNullOrEmpty(wIdm) ? null : int.Parse(wIdm);
+        wValue = JVstring(record, PositionStartDelay, LengthStartDelay).Trim();
+        StartDelay = string.IsNullOrEmpty(wValue) ? null : int.Parse(wValue);
         
-        wIdm = JVstring(record, PositionPositioning, LengthPositioning).Trim();
-        Positioning = string.IsNullOrEmpty(wIdm) ? null : int.Parse(wIdm);
+        wValue = JVstring(record, PositionPositioning, LengthPositioning).Trim();
+        Positioning = string.IsNullOrEmpty(wValue) ? null : int.Parse(wValue);
         
-        wIdm = JVstring(record, PositionDisadvantage, LengthDisadvantage).Trim();
-        Disadvantage = string.IsNullOrEmpty(wIdm) ? null : int.Parse(wIdm);
+        wValue = JVstring(record, PositionDisadvantage, LengthDisadvantage).Trim();
+        Disadvantage = string.IsNullOrEmpty(wValue) ? null : int.Parse(wValue);
         
-        wIdm = JVstring(record, PositionFirstDisadvantage, LengthFirstDisadvantage).Trim();
-        FirstDisadvantage = string.IsNullOrEmpty(wIdm) ? null : int.Parse(wIdm);
+        wValue = JVstring(record, PositionFirstDisadvantage, LengthFirstDisadvantage).Trim();
+        FirstDisadvantage = string.IsNullOrEmpty(wValue) ? null : int.Parse(wValue);
         
-        wIdm = JVstring(record, PositionMiddleDisadvantage, LengthMiddleDisadvantage).Trim();
-        MiddleDisadvantage = string.IsNullOrEmpty(wIdm) ? null : int.Parse(wIdm);
+        wValue = JVstring(record, PositionMiddleDisadvantage, LengthMiddleDisadvantage).Trim();
+        MiddleDisadvantage = string.IsNullOrEmpty(wValue) ? null : int.Parse(wValue);
         
-        wIdm = JVstring(record, PositionLastDisadvantage, LengthLastDisadvantage).Trim();
-        LastDisadvantage = string.IsNullOrEmpty(wIdm) ? null : int.Parse(wIdm);
+        wValue = JVstring(record, PositionLastDisadvantage, LengthLastDisadvantage).Trim();
+        LastDisadvantage = string.IsNullOrEmpty(wValue) ? null : int.Parse(wValue);
         
-        wIdm = JVstring(record, PositionAdjustment, LengthAdjustment).Trim();
-        Adjustment = string.IsNullOrEmpty(wIdm) ? null : int.Parse(wIdm);
+        wValue = JVstring(record, PositionAdjustment, LengthAdjustment).Trim();
+        Adjustment = string.IsNullOrEmpty(wValue) ? null : int.Parse(wValue);
 
         // Code fields are kept as raw text, untrimmed, so blank codes stay as spaces.
         CoursePosition = JVstring(record, PositionCoursePosition, LengthCoursePosition);
@@ -319,24 +319,24 @@ public class SeData : CommonData
 
         // The 5-character indices are parsed as decimals, so a value such as "-12.5" keeps its
         // fraction.
-        wIdm = JVstring(record, PositionFirstIndex, LengthFirstIndex).Trim();
-        FirstIndex = string.IsNullOrEmpty(wIdm) ? null : decimal.Parse(wIdm);
+        wValue = JVstring(record, PositionFirstIndex, LengthFirstIndex).Trim();
+        FirstIndex = string.IsNullOrEmpty(wValue) ? null : decimal.Parse(wValue);
         
-        wIdm = JVstring(record, PositionLastIndex, LengthLastIndex).Trim();
-        LastIndex = string.IsNullOrEmpty(wIdm) ? null : decimal.Parse(wIdm);
+        wValue = JVstring(record, PositionLastIndex, LengthLastIndex).Trim();
+        LastIndex = string.IsNullOrEmpty(wValue) ? null : decimal.Parse(wValue);
         
-        wIdm = JVstring(record, PositionPaceIndex, LengthPaceIndex).Trim();
-        PaceIndex = string.IsNullOrEmpty(wIdm) ? null : decimal.Parse(wIdm);
+        wValue = JVstring(record, PositionPaceIndex, LengthPaceIndex).Trim();
+        PaceIndex = string.IsNullOrEmpty(wValue) ? null : decimal.Parse(wValue);
         
-        wIdm = JVstring(record, PositionRacePaceIndex, LengthRacePaceIndex).Trim();
-        RacePaceIndex = string.IsNullOrEmpty(wIdm) ? null : decimal.Parse(wIdm);
+        wValue = JVstring(record, PositionRacePaceIndex, LengthRacePaceIndex).Trim();
+        RacePaceIndex = string.IsNullOrEmpty(wValue) ? null : decimal.Parse(wValue);
         
         // Three-furlong times are stored in tenths of a second, e.g. "345" becomes 34.5.
-        wIdm = JVstring(record, PositionFirst3FurlongTime, LengthFirst3FurlongTime).Trim();
-        First3FurlongTime = string.IsNullOrEmpty(wIdm) ? null : decimal.Parse(wIdm) / 10;
+        wValue = JVstring(record, PositionFirst3FurlongTime, LengthFirst3FurlongTime).Trim();
+        First3FurlongTime = string.IsNullOrEmpty(wValue) ? null : decimal.Parse(wValue) / 10;
         
-        wIdm = JVstring(record, PositionLast3FurlongTime, LengthLast3FurlongTime).Trim();
-        Last3FurlongTime = string.IsNullOrEmpty(wIdm) ? null : decimal.Parse(wIdm) / 10;
+        wValue = JVstring(record, PositionLast3FurlongTime, LengthLast3FurlongTime).Trim();
+        Last3FurlongTime = string.IsNullOrEmpty(wValue) ? null : decimal.Parse(wValue) / 10;
 
         RacePaceFlow = JVstring(record, PositionRacePaceFlow, LengthRacePaceFlow);
         HorsePaceFlow = JVstring(record, PositionHorsePaceFlow, LengthHorsePaceFlow);
