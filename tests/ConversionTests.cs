@@ -120,11 +120,11 @@ public class ConversionTests
         var csvFile = Path.Combine(_workPath, "RCA250105.csv");
         var rc = new RcData();
 
-        rc.WriteJrdbRcFileForTfjv(csvFile, rc.GetJrdbrcRecords(rcFile));
+        rc.WriteJrdbRcFileForTfjv(csvFile, rc.GetJrdbRcRecords(rcFile));
         Assert.Equal(2001, File.ReadAllLines(csvFile, TestSetup.Sjis).Length);
 
         // 同じRCファイルをもう一度変換しても、ヘッダーと行は重ならない
-        rc.WriteJrdbRcFileForTfjv(csvFile, rc.GetJrdbrcRecords(rcFile));
+        rc.WriteJrdbRcFileForTfjv(csvFile, rc.GetJrdbRcRecords(rcFile));
         Assert.Equal(2001, File.ReadAllLines(csvFile, TestSetup.Sjis).Length);
     }
 

@@ -202,7 +202,7 @@ public static class Code
     /// Returns one half-width letter from A to E, and the blank is one half-width space. This
     /// column is therefore half the width of the two-space blanks used elsewhere.
     /// </summary>
-    public static string GetCoursePostion(string s)
+    public static string GetCoursePosition(string s)
     {
         return s switch
         {
@@ -216,10 +216,10 @@ public static class Code
     }
 
     /// <summary>
-    /// Same codes as GetCoursePostion, but each result is one full-width character, with a
+    /// Same codes as GetCoursePosition, but each result is one full-width character, with a
     /// two-space blank to keep the width equal.
     /// </summary>
-    public static string GetCoursePostionKanji(string s)
+    public static string GetCoursePositionKanji(string s)
     {
         return s switch
         {

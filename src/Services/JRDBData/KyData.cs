@@ -511,11 +511,11 @@ public class KyData : CommonData
         PasturagePlaceRank = JVstring(record, PositionPasturagePlaceRank, LengthPasturagePlaceRank);
         StableRank = JVstring(record, PositionStableRank, LengthStableRank);
         // 馬印用のゴール・後3Fのコース取りと順位: 記号+順位(1～9以外は空白)、漢字、右詰め2桁の順位
-        GoalCoursePositionRank = Code.GetCoursePostion(GoalPosition) + (GoalRank is >= 1 and <= 9 ? GoalRank.ToString() : " ");
-        GoalCoursePositionKanji = Code.GetCoursePostionKanji(GoalPosition);
+        GoalCoursePositionRank = Code.GetCoursePosition(GoalPosition) + (GoalRank is >= 1 and <= 9 ? GoalRank.ToString() : " ");
+        GoalCoursePositionKanji = Code.GetCoursePositionKanji(GoalPosition);
         GoalCoursePositionRank2Char = $"{GoalRank,2}";
-        Last3FPositionRank = Code.GetCoursePostion(Last3FPosition) + (Last3FRank is >= 1 and <= 9 ? Last3FRank.ToString() : " ");
-        Last3FPositionKanji = Code.GetCoursePostionKanji(Last3FPosition);
+        Last3FPositionRank = Code.GetCoursePosition(Last3FPosition) + (Last3FRank is >= 1 and <= 9 ? Last3FRank.ToString() : " ");
+        Last3FPositionKanji = Code.GetCoursePositionKanji(Last3FPosition);
         Last3FPositionRank2Char = $"{Last3FRank,2}";
     }
 }

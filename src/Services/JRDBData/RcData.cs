@@ -27,7 +27,7 @@ public class RcData : CommonData
     /// <summary>最新のrcデータを取得します</summary>
     /// <param name="filename">対象のファイル名</param>
     /// <returns>rcデータ</returns>
-    public List<RcData> GetJrdbrcRecords(string filename)
+    public List<RcData> GetJrdbRcRecords(string filename)
     {
         // If the provider cannot supply Shift-JIS, the file is read as UTF-8 instead, so non-ASCII
         // comments would decode differently.

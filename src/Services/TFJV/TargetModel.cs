@@ -132,7 +132,7 @@ namespace JRDBer4TF.Services.TFJV
                         }
                         Directory.CreateDirectory(myDataPath);
                         var rc = new RcData();
-                        rc.WriteJrdbRcFileForTfjv(Path.Combine(myDataPath, $"{Path.GetFileNameWithoutExtension(file)}.csv"), rc.GetJrdbrcRecords(file));
+                        rc.WriteJrdbRcFileForTfjv(Path.Combine(myDataPath, $"{Path.GetFileNameWithoutExtension(file)}.csv"), rc.GetJrdbRcRecords(file));
                     }
                     else if (Path.GetExtension(file) != ".txt")
                     {
