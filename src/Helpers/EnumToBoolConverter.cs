@@ -17,7 +17,7 @@ namespace JRDBer4TF.Helpers
         public object? ConvertBack(object value, Type targetType, object? parameter, CultureInfo culture)
         {
             // An unchecked button returns DoNothing so only the checked one writes its value back.
-            return (bool)(value) ? parameter : Binding.DoNothing;
+            return (bool)value ? parameter : Binding.DoNothing;
         }
     }
 }

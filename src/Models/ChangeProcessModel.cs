@@ -231,9 +231,7 @@ namespace JRDBer4TF.Models
             // ダウンロードファイルリスト作成
             bool IsDownloadKyFile = JrdbModel.IsKyFile(settings);
             bool IsDownloadCyFile = JrdbModel.IsCyFile(settings);
-            // The OZ result is discarded and no OZ step follows, so yearly downloads never fetch
-            // OZ files.
-            JrdbModel.IsOzFile(settings);
+            // 過年度のOZファイルはダウンロードしない
             bool IsDownloadTyFile = JrdbModel.IsTyFile(settings);
             bool IsDownloadSeFile = JrdbModel.IsSeFile(settings);
             bool IsDownloadSkFile = JrdbModel.IsSkFile(settings);
